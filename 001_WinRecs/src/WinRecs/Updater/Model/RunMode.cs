@@ -1,0 +1,16 @@
+namespace WinRecs.Updater.Model
+{
+    public class RunMode
+    {
+        public RunMode()
+        {
+        }
+    }
+
+    public class TestRunMode : RunMode
+    {
+        public TestRunMode(string testFilePath)
+        {
+        }
+    }
+}
