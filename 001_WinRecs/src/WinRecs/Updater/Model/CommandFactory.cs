@@ -29,5 +29,15 @@ namespace WinRecs.Updater.Model
 		}
 
 		protected IDbConnection connection;
+
+		/// <summary>
+		/// A new command with this text on the factory's connection.
+		/// </summary>
+		protected IDbCommand CreateCommand(string commandText)
+		{
+			IDbCommand command = connection.CreateCommand();
+			command.CommandText = commandText;
+			return command;
+		}
 	}
 }

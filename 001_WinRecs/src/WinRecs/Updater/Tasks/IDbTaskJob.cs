@@ -1,0 +1,9 @@
+namespace WinRecs.Updater.Tasks
+{
+	/// <summary>
+	/// A job that runs one command on a fresh database connection.
+	/// </summary>
+	public interface IDbTaskJob : ITaskJob
+	{
+	}
+}
