@@ -1,4 +1,10 @@
+using System;
 using System.IO;
+using Stubs;
+using Xunit;
+
+// The simple update tasks share one static notifier, so no two tests run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace WinRecsUpdater.Tests
 {
@@ -34,6 +40,44 @@ namespace WinRecsUpdater.Tests
             Write(dir, "2017.03.337/01.sql", "update T set A = 3");
             Write(dir, "readme.txt", "no script");
             return dir;
+        }
+
+        /// <summary>
+        /// Each part must follow the one before it in the text.
+        /// </summary>
+        public static void AssertInOrder(string text, params string[] parts)
+        {
+            var position = 0;
+            foreach (var part in parts)
+            {
+                var found = text.IndexOf(part, position, StringComparison.Ordinal);
+                Assert.True(found >= 0, $"\"{part}\" does not follow in:\n{text.Substring(position)}");
+                position = found + part.Length;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The SQL Server stand-in on a free port, and its journal.
+    /// </summary>
+    internal sealed class StandIn : IDisposable
+    {
+        private readonly StringWriter journal = new StringWriter();
+        private readonly SqlServerStandIn server;
+
+        public StandIn()
+        {
+            this.server = new SqlServerStandIn(0, this.journal);
+            this.server.Start();
+        }
+
+        public string ServerName => $"127.0.0.1,{this.server.Port}";
+
+        public string Journal => this.journal.ToString();
+
+        public void Dispose()
+        {
+            this.server.Dispose();
         }
     }
 }

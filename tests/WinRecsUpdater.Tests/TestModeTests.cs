@@ -1,0 +1,38 @@
+using System;
+using WinRecs.Updater.Model;
+using Xunit;
+
+namespace WinRecsUpdater.Tests
+{
+    public class TestModeTests
+    {
+        [Fact]
+        public void TestFileBuildsTheScenarioDatabase()
+        {
+            using (var server = new StandIn())
+            {
+                var testFile = TestFiles.Write(TestFiles.NewFolder(), "Scenario.xml", @"<test>
+  <add key=""TestName"" value=""T1""/>
+  <add key=""DatabaseVersion"" value=""2017.3.335.0""/>
+  <add key=""CreateVersionTable"" value=""true""/>
+  <add key=""VersionTableSchema"" value=""New""/>
+  <setup><![CDATA[
+create table TRAC_CurrentLogIn (ID int)
+GO
+insert TRAC_CurrentLogIn values (1)
+]]></setup>
+</test>");
+                var model = new TestWizardModel(testFile) { ServerName = server.ServerName, Authentication = AuthenticationType.SqlServer, UserName = "sa", Password = "secret" };
+                model.SetCreateNewDatabaseMode(true);
+
+                model.DetermineStartingDatabaseVersion();
+
+                TestFiles.AssertInOrder(server.Journal,
+                    "drop database [TEST_WR3DBU_T1]", "create database [TEST_WR3DBU_T1]", "create table dbo.W3_Version",
+                    "INSERT [dbo].[W3_Version]", "335", "CREATE TABLE [dbo].[AUD_DatabaseUpdate]",
+                    "create table TRAC_CurrentLogIn (ID int)", "insert TRAC_CurrentLogIn values (1)");
+                Assert.Equal(new Version(2017, 0, 0, 0), model.StartingDatabaseVersion);
+            }
+        }
+    }
+}
