@@ -86,8 +86,8 @@ namespace WinRecsUpdater.ViewModels
         protected override void LoadModel()
         {
             this.view.ServerName.Text = Model.ServerName;
-            // Relies on combo positions matching AuthenticationType values: item 0 Windows, item 1
-            // SQL Server.
+            // Relies on combo positions matching AuthenticationType values: item 0 LORLANIX, item 1
+            // Windows, item 2 SQL Server.
             this.view.AuthenticationType.SelectedIndex = (int)Model.Authentication;
             this.view.UserName.Text = Model.UserName;
 
