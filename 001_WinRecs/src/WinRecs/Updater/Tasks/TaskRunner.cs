@@ -102,6 +102,7 @@ namespace WinRecs.Updater.Tasks
 		private void Notifier_ProgressChanged(object sender, TaskProgressChangedEventArgs e)
 		{
 			UpdaterProgressChangedEventArgs args;
+			this.progressingTaskValue = e.ProgressValue;
 			if (e.IsException)
 			{
 				args = new UpdaterProgressChangedEventArgs(e.Exception, e.ProgressMessage);
@@ -110,9 +111,6 @@ namespace WinRecs.Updater.Tasks
 			{
 				args = new UpdaterProgressChangedEventArgs(CalculatePercentDone(), e.ProgressMessage);
 			}
-			// The args above are built before this assignment, so their percent uses the value
-			// from the previous notification.
-			this.progressingTaskValue = e.ProgressValue;
 			OnProgressChanged(args);
 		}
 
