@@ -1,3 +1,4 @@
+using WinRecs.Updater.Content;
 using WinRecs.Updater.Tasks;
 
 namespace WinRecs.Updater.Model
@@ -17,6 +18,8 @@ namespace WinRecs.Updater.Model
 		public string DatabaseName { get; set; }
 
 		public string ScriptDirectory { get; set; }
+
+		public IVersionedScriptEnumerator ScriptEnumerator { get; set; }
 
 		public bool IsCreateNewDatabaseMode { get; set; }
 

@@ -171,6 +171,9 @@ namespace WinRecs.Updater.Model
 
 		private IVersionedScriptEnumerator _CreateScriptEnumerator()
 		{
+			if (properties.ScriptEnumerator != null)
+				return properties.ScriptEnumerator;
+
 			var repository = new ScriptRepository();
 			// A blank or whitespace directory falls back to the repository's default script
 			// location.

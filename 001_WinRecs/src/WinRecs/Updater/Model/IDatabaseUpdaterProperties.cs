@@ -1,5 +1,6 @@
 namespace WinRecs.Updater.Model
 {
+	using WinRecs.Updater.Content;
 	using WinRecs.Updater.Tasks;
 
 	/// <summary>
@@ -10,6 +11,11 @@ namespace WinRecs.Updater.Model
 		IDbConnector Connector { get; set; }
 		string DatabaseName { get; set; }
 		string ScriptDirectory { get; set; }
+
+		/// <summary>
+		/// When set, the scripts come from here instead of ScriptDirectory.
+		/// </summary>
+		IVersionedScriptEnumerator ScriptEnumerator { get; set; }
 
 		bool IsCreateNewDatabaseMode { get; set; }
 

@@ -223,7 +223,7 @@ namespace WinRecs.Updater.Model
             base.DetermineStartingDatabaseVersion();
         }
 
-        private IVersionedScriptEnumerator GetScriptEnumerator()
+        protected override IVersionedScriptEnumerator GetScriptEnumerator()
         {
            // Scripts come from a folder named like the test file without extension, zipped into
            // memory so the usual zip-based repository can read them.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using WinRecs.Updater.Content;
 using WinRecs.Updater.Tasks;
 using WinRecsUpdater.ViewModels;
 using LORLANIX.Utils.Logging;
@@ -309,7 +310,13 @@ namespace WinRecs.Updater.Model
                 IsCreateNewDatabaseMode = this.IsCreateNewDatabaseMode,
                 IsContinueOnError = this.IsContinueOnError,
                 ScriptDirectory = this.scriptDirectory,
+                ScriptEnumerator = this.GetScriptEnumerator(),
             };
         }
+
+        /// <summary>
+        /// Null, so the scripts come from the script directory or the embedded updates.
+        /// </summary>
+        protected virtual IVersionedScriptEnumerator GetScriptEnumerator() => null;
     }
 }
