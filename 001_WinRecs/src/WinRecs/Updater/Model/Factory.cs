@@ -166,7 +166,7 @@ namespace WinRecs.Updater.Model
 
 		private UpdateScriptFileRunner CreateUpdateScriptFileRunner()
 		{
-			return new UpdateScriptFileRunner(Connector, ScriptEnumerator);
+			return new UpdateScriptFileRunner(Connector, ScriptEnumerator) { IsContinueOnError = properties.IsContinueOnError };
 		}
 
 		private IVersionedScriptEnumerator _CreateScriptEnumerator()

@@ -18,7 +18,7 @@ namespace WinRecs.Updater.Model
             this.scripts = scripts;
         }
 
-        public bool IsContinueOnError { get; private set; }
+        public bool IsContinueOnError { get; set; }
 
         public IEnumerable<VersionedScriptFile> ScriptFilesNewerThan(Version version)
         {
