@@ -290,6 +290,8 @@ namespace WinRecs.Updater.Model
         public virtual IDatabaseUpdater GetDatabaseUpdater()
         {
             var properties = this.CreateDatabaseUpdateProperties();
+            // Only the run reads the scripts, so only the run asks for them.
+            properties.ScriptEnumerator = this.GetScriptEnumerator();
             var factory = new Factory(properties);
             return new DatabaseUpdater(properties, factory);
         }
@@ -310,7 +312,6 @@ namespace WinRecs.Updater.Model
                 IsCreateNewDatabaseMode = this.IsCreateNewDatabaseMode,
                 IsContinueOnError = this.IsContinueOnError,
                 ScriptDirectory = this.scriptDirectory,
-                ScriptEnumerator = this.GetScriptEnumerator(),
             };
         }
 
