@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -19,6 +20,8 @@ namespace WinRecsUpdater.Tests
                 // Relative, as an absolute path here starts with '/' like a switch.
                 var scripts = TestFiles.ScriptFolder(Path.GetRandomFileName());
                 var model = new QuietWizardModel(settings, new[] { "/quiet", settings, "/ServerName", server.ServerName, "/Create", "true", "/ScriptDirectory", scripts });
+
+                Assert.Equal(new Version(2017, 3, 337, 1), model.UpdateVersion);
 
                 var progress = Run(model.GetDatabaseUpdater());
 

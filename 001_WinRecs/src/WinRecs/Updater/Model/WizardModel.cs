@@ -34,7 +34,7 @@ namespace WinRecs.Updater.Model
             this.scriptDirectory = scriptDirectory;
             // Lazy, so the script version is computed once, on first use.
             this.updateVersion = new Lazy<System.Version>
-                ( valueFactory: () => new UpdateVersionQuery(MaximumScriptVersionQuery.Empty).GetVersion()
+                ( valueFactory: () => new Factory(new DatabaseUpdaterProperties { ScriptDirectory = this.scriptDirectory }).CreateUpdateVersionQuery().GetVersion()
                 );
         }
 
