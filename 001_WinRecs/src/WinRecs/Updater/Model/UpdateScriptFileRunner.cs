@@ -47,7 +47,9 @@ namespace WinRecs.Updater.Model
                 }
                 catch (ScriptEntrySqlException ex)
                 {
-                    transaction.Rollback();
+                    // An error that aborts the batch has already rolled the transaction back.
+                    if (transaction.Connection != null)
+                        transaction.Rollback();
 
                     string message =
                         string.Format(@"Script File: {0}", fileName);
@@ -66,7 +68,8 @@ namespace WinRecs.Updater.Model
                 }
                 catch (Exception ex)
                 {
-                    transaction.Rollback();
+                    if (transaction.Connection != null)
+                        transaction.Rollback();
                     Log.Exception(ex, string.Format("EXCEPTION: script file: {0}", fileName));
                     
                     throw;

@@ -29,8 +29,10 @@ namespace WinRecs.Updater.Model
                 catch (Exception ex)
                 {
                     // A failure is reported to the notifier rather than rethrown, so a caller sees
-                    // it only through the notifier.
-                    transaction.Rollback();
+                    // it only through the notifier. An error that aborts the batch has already
+                    // rolled the transaction back on the server, which leaves it no connection.
+                    if (transaction.Connection != null)
+                        transaction.Rollback();
                     notifier.NotifyFailed(ex, "Failed to run the version schema updates");
                 }
             }
