@@ -28,7 +28,7 @@ exec sp_executesql @find;";
 
         /// <summary>
         /// Lists user databases that hold both W3_Version and W3_ImageData, shown as 'name
-        /// (version)'.
+        /// (version)', or as the name alone when the version table has no row.
         /// </summary>
         const string sql_find_databases = @"
 set nocount on
@@ -64,10 +64,11 @@ while 1=1 begin
 
 		if @exists = 0 continue
 
+		set @version = null
 		set @sql = N'select top 1 @version = Version from ' + quotename(@name) + '.dbo.W3_Version;'
 		exec sp_executesql @sql, N'@version varchar(20) out', @version out
 
-		insert @result (name,displayName) values (@name, @name + ' (' + @version + ')' )
+		insert @result (name,displayName) values (@name, @name + isnull(' (' + @version + ')', '') )
 
 	end try
 	begin catch
