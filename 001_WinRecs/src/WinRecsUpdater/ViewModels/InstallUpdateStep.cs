@@ -68,6 +68,9 @@ namespace WinRecsUpdater.ViewModels
     private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
       Log.Message($"{nameof(InstallUpdateStep)}.{nameof(RunWorkerCompleted)}(): Installation process has completed.");
+      // An exception thrown by the run ends the worker without a failure notice.
+      if (e.Error != null)
+        base.Model.SetFailedState(e.Error);
       NotifyFinished();
     }
 
