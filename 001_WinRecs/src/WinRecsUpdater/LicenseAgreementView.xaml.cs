@@ -61,6 +61,7 @@ namespace WinRecsUpdater
             {
                 IsValid = false;
             }
+            OnValidateStateChanged();
         }
 
         private void OnValidateStateChanged()
