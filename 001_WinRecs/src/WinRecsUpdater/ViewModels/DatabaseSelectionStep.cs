@@ -68,6 +68,7 @@ namespace WinRecsUpdater.ViewModels
               "Invalid WinRec3 Database", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             return;
           }
+          this.Model.SetCreateNewDatabaseMode(false);
         }
         else
         {
