@@ -52,7 +52,8 @@ namespace WinRecsUpdater.ViewModels
                 bgWorker.DoWork += (object sender, DoWorkEventArgs e) => e.Result = GetLocalSqlServerInstances();
                 bgWorker.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
                 {
-                    var servers = e.Result as string[];
+                    // A failed search leaves the list empty; reading Result would rethrow its error.
+                    var servers = e.Error == null ? e.Result as string[] : new string[0];
                     var control = view.ServerName;
                     if (control.ItemsSource == null)
                     {
