@@ -36,7 +36,7 @@ namespace WinRecs.Updater.Model
             {
                 try
                 {
-                    var file = this.binarySource.GetResourceStream();
+                    using (var file = this.binarySource.GetResourceStream())
                     if (this.CanPostFile(connection, transaction, upgradeVersion))
                     {
                         this.PostFile(connection, transaction, upgradeVersion, file);

@@ -106,7 +106,7 @@ create table dbo.W3_Version
 , codeSmart varchar(25) null
 , Version AS (replace(replace(replace(replace(replace('a.b.c.d', 'a', MajorNum), 'b', MinorNum), 'c', BuildNum), 'd', Revision), '.-1', ''))
 , FullVersion AS (convert(varchar(4), MajorNum) + '.' + right('00' + convert(varchar(2), MinorNum), 2))
-, Build AS (right('000'+convert(varchar(2), nullif(BuildNum, -1)), 3))
+, Build AS (right('000'+convert(varchar(3), nullif(BuildNum, -1)), 3))
 ) 
 ";
             }

@@ -53,11 +53,11 @@ namespace WinRecs.Updater.Tasks
 			RunTask();
 			// On failure this returns before the finish event, unsubscribing and clearing
 			// CurrentTask.
-			if (IsError()) return false;
-			OnFinishedTask();
+			var isError = IsError();
+			if (!isError) OnFinishedTask();
 			UnsubscribeNotifications();
 			SetCurrentTask(null);
-			return true;
+			return !isError;
 		}
 
 		private bool IsError()
