@@ -64,7 +64,7 @@ namespace WinRecs.Updater.Content
             }
             if (partBuild != scriptVersion.ToBuild())
             {
-                throw new ArgumentOutOfRangeException("Version does not match part key spec", "scriptVersion");
+                throw new ArgumentOutOfRangeException("scriptVersion", "Version does not match part key spec");
             }
         }
 
