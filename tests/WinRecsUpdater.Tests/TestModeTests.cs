@@ -36,6 +36,7 @@ insert TRAC_CurrentLogIn values (1)
                     "INSERT [dbo].[W3_Version]", "335", "CREATE TABLE [dbo].[AUD_DatabaseUpdate]",
                     "create table TRAC_CurrentLogIn (ID int)", "insert TRAC_CurrentLogIn values (1)");
                 Assert.Equal(new Version(2017, 0, 0, 0), model.StartingDatabaseVersion);
+                Assert.Equal(new Version(2017, 3, 337, 1), model.UpdateVersion);
 
                 var progress = UpdateRunTests.Run(model.GetDatabaseUpdater());
 

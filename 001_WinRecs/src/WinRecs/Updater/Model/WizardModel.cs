@@ -34,7 +34,7 @@ namespace WinRecs.Updater.Model
             this.scriptDirectory = scriptDirectory;
             // Lazy, so the script version is computed once, on first use.
             this.updateVersion = new Lazy<System.Version>
-                ( valueFactory: () => new Factory(new DatabaseUpdaterProperties { ScriptDirectory = this.scriptDirectory }).CreateUpdateVersionQuery().GetVersion()
+                ( valueFactory: () => new Factory(new DatabaseUpdaterProperties { ScriptDirectory = this.scriptDirectory, ScriptEnumerator = this.GetScriptEnumerator() }).CreateUpdateVersionQuery().GetVersion()
                 );
         }
 
@@ -290,7 +290,7 @@ namespace WinRecs.Updater.Model
         public virtual IDatabaseUpdater GetDatabaseUpdater()
         {
             var properties = this.CreateDatabaseUpdateProperties();
-            // Only the run reads the scripts, so only the run asks for them.
+            // The run reads the scripts through an enumerator of its own.
             properties.ScriptEnumerator = this.GetScriptEnumerator();
             var factory = new Factory(properties);
             return new DatabaseUpdater(properties, factory);
