@@ -6,7 +6,7 @@ using WinRecsUpdater.ViewModels;
 namespace WinRecsUpdater
 {
     [ValueConversion(typeof(string), typeof(bool))]
-    class SomeStringConverter : IValueConverter
+    class SqlAuthenticationConverter : IValueConverter
     {
         #region IValueConverter Members
 

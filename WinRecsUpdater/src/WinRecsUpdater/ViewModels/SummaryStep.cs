@@ -26,7 +26,7 @@ namespace WinRecsUpdater.ViewModels
       // Must run before the version is read below, so the report shows the version after the
       // update.
       Model.DetermineFinishingDatabaseVersion();
-      var installedVersion = Model.UpdateVersion;
+      var updateVersion = Model.UpdateVersion;
       var startingVersion = Model.StartingDatabaseVersion;
       var finishingVersion = Model.FinishingDatabaseVersion;
       var logFileName = $@"file://{Log.FileName}";
@@ -44,15 +44,15 @@ namespace WinRecsUpdater.ViewModels
       emailHyperlink.RequestNavigate += delegate (object sender, RequestNavigateEventArgs args) { System.Diagnostics.Process.Start(args.Uri.ToString()); };
 
       // True when no failure was recorded, which selects the success text.
-      var failedState = Model.FailedState == null;
+      var isSuccessful = Model.FailedState == null;
       FlowDocument doc = view.SummaryTextBox.Document;
       doc.Blocks.Clear();
       Paragraph paragraph = new Paragraph();
       // An inline can belong to only one parent, so each hyperlink is added exactly once in each
       // branch.
-      if (failedState)
+      if (isSuccessful)
       {
-        paragraph.Inlines.Add(new Run($"Success.\r\n\r\nThe WinRecs {installedVersion} database update was successful.\r\n\r\nDatabase upgraded to {finishingVersion} from {startingVersion}.\r\n\r\nFor detailed information, see the log file located here: "));
+        paragraph.Inlines.Add(new Run($"Success.\r\n\r\nThe WinRecs {updateVersion} database update was successful.\r\n\r\nDatabase upgraded to {finishingVersion} from {startingVersion}.\r\n\r\nFor detailed information, see the log file located here: "));
         paragraph.Inlines.Add(logFileHyperlink);
         paragraph.Inlines.Add(new Run($"\r\nFor any questions or help, please contact LORLANIX Healthcare Software support at:\r\n    Email: "));
         paragraph.Inlines.Add(emailHyperlink);
@@ -60,7 +60,7 @@ namespace WinRecsUpdater.ViewModels
       }
       else
       {
-        paragraph.Inlines.Add(new Run($"ERROR!\r\n\r\nThe WinRecs {installedVersion} database update failed to complete successfully.\r\n\r\nDatabase upgraded to {finishingVersion} from {startingVersion}.\r\n\r\nPlease contact and send the log file to LORLANIX Healthcare Software support at:\r\n    Email: "));
+        paragraph.Inlines.Add(new Run($"ERROR!\r\n\r\nThe WinRecs {updateVersion} database update failed to complete successfully.\r\n\r\nDatabase upgraded to {finishingVersion} from {startingVersion}.\r\n\r\nPlease contact and send the log file to LORLANIX Healthcare Software support at:\r\n    Email: "));
         paragraph.Inlines.Add(emailHyperlink);
         paragraph.Inlines.Add(new Run($"\r\n    Phone: 555-555-0100\r\n    Toll-Free: 1-800-555-0199\r\n\r\nThe log file located here: "));
         paragraph.Inlines.Add(logFileHyperlink);
@@ -75,7 +75,7 @@ namespace WinRecsUpdater.ViewModels
       var text = range.Text;
       // The plain text of the whole document goes to the log, as a message on success and as an
       // error otherwise.
-      if (failedState)
+      if (isSuccessful)
         Log.Message(text);
       else
         Log.Error(text);

@@ -114,12 +114,12 @@ create table dbo.W3_Version
             ExecuteNonQuery(databaseConnection, sql);
 
             Version version = testModel.DatabaseVersion;
-            string sql2;
+            string insertVersionSql;
             if (testModel.VersionTableSchema == TestWizardModel.VersionTableSchemaType.Old)
             {
                 // The old schema stores only major and padded minor, e.g. 3.5 gives '3.05'; build
                 // and revision are not kept.
-                sql2 = string.Format(@"
+                insertVersionSql = string.Format(@"
 INSERT [dbo].[W3_Version]
 ([FullVersion]
 ,[Grouper]
@@ -137,7 +137,7 @@ VALUES
             {
                 // Version.Build and Revision are -1 when the settings omit them, which the
                 // computed Version column strips.
-                sql2 = string.Format(@"
+                insertVersionSql = string.Format(@"
 INSERT [dbo].[W3_Version]
 (MajorNum
 ,MinorNum
@@ -156,7 +156,7 @@ VALUES
                 );
             }
 
-            ExecuteNonQuery(databaseConnection, sql2);
+            ExecuteNonQuery(databaseConnection, insertVersionSql);
         }
 
         private void CreateAuditTable()
@@ -177,15 +177,15 @@ CREATE TABLE [dbo].[AUD_DatabaseUpdate](
 
         private void ExecuteNonQuery(IDbConnection connection, string sql)
         {
-            using (IDbCommand createTestDatabaseCommand = connection.CreateCommand())
+            using (IDbCommand command = connection.CreateCommand())
             {
-                createTestDatabaseCommand.CommandText = sql;
+                command.CommandText = sql;
                 // The connection is opened lazily and left open for later statements on the same
                 // connection.
                 if (connection.State != ConnectionState.Open) connection.Open();
 
                 Log.Details(sql);
-                createTestDatabaseCommand.ExecuteNonQuery();
+                command.ExecuteNonQuery();
             }
         }
     }

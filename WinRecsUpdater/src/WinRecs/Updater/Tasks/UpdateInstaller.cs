@@ -95,20 +95,20 @@ namespace WinRecs.Updater.Tasks
 		private void NotifyStart()
 		{
 			// UpdateVersion runs its query again on every access.
-			string message1 = $"Beginning installation of updates for WinRecs {UpdateVersion.ToReleaseString()}";
-			progressNotifier.NotifyMessage(message1);
+			string message = $"Beginning installation of updates for WinRecs {UpdateVersion.ToReleaseString()}";
+			progressNotifier.NotifyMessage(message);
 		}
 
 		private void NotifyProgress(int percentDone, Content.VersionedScriptFile file)
 		{
-			string message1 = $"Installing updates for WinRecs {file.Version.ToReleaseString()}";
-			progressNotifier.NotifyProgress(message1);
+			string message = $"Installing updates for WinRecs {file.Version.ToReleaseString()}";
+			progressNotifier.NotifyProgress(message);
 		}
 
 		private void NotifyFinished()
 		{
-			string message1 = $"Finished installing updates for WinRecs {UpdateVersion.ToReleaseString()}";
-			progressNotifier.NotifyMessage(message1);
+			string message = $"Finished installing updates for WinRecs {UpdateVersion.ToReleaseString()}";
+			progressNotifier.NotifyMessage(message);
 		}
 
 		private void NotifyFailed()
