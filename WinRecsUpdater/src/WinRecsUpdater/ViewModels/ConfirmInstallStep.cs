@@ -61,7 +61,7 @@ namespace WinRecsUpdater.ViewModels
         {
             // Must use the same two checks as the constructor, so the button state and the
             // destination agree.
-            return Model.IsAlreadyUpToDate() || Model.IsNewerVersionInstalled() ? (IWizardStep)factory.CompletedInterruptedStep() : factory.InstallUpdateStep();
+            return Model.IsAlreadyUpToDate() || Model.IsNewerVersionInstalled() ? factory.CompletedInterruptedStep() : factory.InstallUpdateStep();
         }
     }
 }

@@ -146,7 +146,7 @@ namespace WinRecsUpdater.ViewModels
         {
             // Advances only after a successful test, without the success box; failure keeps the
             // user here.
-            return TestConnection(true) ? factory.DatabaseSelectionStep() : (IWizardStep)this;
+            return TestConnection(true) ? factory.DatabaseSelectionStep() : this;
         }
 
         private bool TestConnection(bool suppressSuccess)

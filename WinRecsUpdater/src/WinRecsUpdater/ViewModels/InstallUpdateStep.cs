@@ -96,7 +96,7 @@ namespace WinRecsUpdater.ViewModels
       // for the summary step.
       bool error = ea.ProgressPercentage == -1;
 
-      if (error == true)
+      if (error)
       {
         Log.Error($"{nameof(InstallUpdateStep)}.{nameof(NotifyProgress)}(): Error occurred installing update.");
         percentage = 100;

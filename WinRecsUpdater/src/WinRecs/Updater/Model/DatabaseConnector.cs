@@ -176,7 +176,7 @@ namespace WinRecs.Updater.Model
 
 				try
 				{
-					int dataFound = command.ExecuteNonQuery();
+					command.ExecuteNonQuery();
 				}
 				catch (SqlException x)
 				{

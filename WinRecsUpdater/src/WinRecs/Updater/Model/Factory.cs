@@ -54,12 +54,12 @@ namespace WinRecs.Updater.Model
 		{
 			var installedVersionQuery = CreateInstalledVersionQuery();
 			var updateVersionQuery = CreateUpdateVersionQuery();
-			var createUpdateScriptFileRunner = CreateUpdateScriptFileRunner();
-			var taskJob = new Tasks.UpdateInstaller(createUpdateScriptFileRunner, installedVersionQuery, updateVersionQuery);
+			var scriptFileRunner = CreateUpdateScriptFileRunner();
+			var taskJob = new Tasks.UpdateInstaller(scriptFileRunner, installedVersionQuery, updateVersionQuery);
 			// The cost is the number of scripts newer than the installed version, so 4 scripts
 			// give a cost of 4. It is counted when the task is built, before any earlier task
 			// runs.
-			var totalIncrements = createUpdateScriptFileRunner.ScriptFilesNewerThan(installedVersionQuery.GetVersion()).Count();
+			var totalIncrements = scriptFileRunner.ScriptFilesNewerThan(installedVersionQuery.GetVersion()).Count();
 			var notifier = new TaskProgressNotifier(totalIncrements);
 			return new Task("Install database updates", taskJob, notifier);
 		}
@@ -146,22 +146,22 @@ namespace WinRecs.Updater.Model
 
 		private BinaryUpdater CreateWinRecsClientUpdater()
 		{
-			return new BinaryUpdater(Connector, BinarySource.WinRecsClientBinarySource(), "wrclient");
+			return new BinaryUpdater(Connector, BinarySource.WinRecsClientBinarySource(), BinaryUpdater.IDs.wrclient);
 		}
 
 		private BinaryUpdater CreateAutoBatchUpdater()
 		{
-			return new BinaryUpdater(Connector, BinarySource.AutoBatchBinarySource(), "autobatch");
+			return new BinaryUpdater(Connector, BinarySource.AutoBatchBinarySource(), BinaryUpdater.IDs.autobatch);
 		}
 
 		private BinaryUpdater CreateHl7ListenerUpdater()
 		{
-			return new BinaryUpdater(Connector, BinarySource.Hl7ListenerBinarySource(), "hl7listener");
+			return new BinaryUpdater(Connector, BinarySource.Hl7ListenerBinarySource(), BinaryUpdater.IDs.hl7listener);
 		}
 
 		private BinaryUpdater CreateHl7QueueUpdater()
 		{
-			return new BinaryUpdater(Connector, BinarySource.Hl7QueueBinarySource(), "hl7queue");
+			return new BinaryUpdater(Connector, BinarySource.Hl7QueueBinarySource(), BinaryUpdater.IDs.hl7queue);
 		}
 
 		private UpdateScriptFileRunner CreateUpdateScriptFileRunner()

@@ -58,9 +58,7 @@ namespace WinRecs.Updater.Model
 
                     // With continue-on-error the failed file stays rolled back and later files
                     // still run; otherwise the exception is rethrown.
-                    if (IsContinueOnError)
-                    {}
-                    else
+                    if (!IsContinueOnError)
                     {
                         throw ex;
                     }
